@@ -33,7 +33,8 @@ namespace FramePostProcessing.EarthquakeRSA
 
             StreamWriter resultFile;
             // The results file is opened before any input is validated, so an early return leaves
-            // it open and unflushed; only the normal path at the end closes it.
+            // it open, with every line written so far flushed; only the normal path at the end
+            // closes it.
             resultFile = Tools.OpenFile(WorkspaceFolder, "EarthquakeRSA.lis");
 
             int option = 0;
@@ -136,9 +137,7 @@ namespace FramePostProcessing.EarthquakeRSA
                     FemStatic.UnitFactors = new double[] { 5, 1, 1, 1, 1 };
                 }
                 logFile.WriteLine("\n---UnitFactor of Static FE =" + FemStatic.UnitFactors[0].ToString() + "  " + FemStatic.UnitFactors[1].ToString() + "  " + FemStatic.UnitFactors[2].ToString() + "  " + FemStatic.UnitFactors[3].ToString() + "  " + FemStatic.UnitFactors[4].ToString());
-                // The labels printed here come from femEigen, not FemStatic, so the static section
-                // of the log shows the eigenvalue model's units.
-                logFile.WriteLine("       funit, lunit, munit = " + femEigen.GetForceUnitLabel() + ", " + femEigen.GetLengthUnitLabel() + ", " + femEigen.GetMassUnitLabel());
+                logFile.WriteLine("       funit, lunit, munit = " + FemStatic.GetForceUnitLabel() + ", " + FemStatic.GetLengthUnitLabel() + ", " + FemStatic.GetMassUnitLabel());
                 stopWatch.Stop();
                 elapsedTime2 = stopWatch.ElapsedMilliseconds / 1000.0;
                 Console.WriteLine("Open Static SIF Model Execution Time: {0} s", elapsedTime2);
