@@ -271,6 +271,8 @@ namespace SINReadAndProcessing
         /// Writes the static file's cards, then each case of forces under a new ires and lcno,
         /// each one past the highest so far.
         /// </summary>
+        /// <param name="loadCombinations">not used: each ElementForces carries its name</param>
+        /// <param name="lcNameIresMap">not used: the highest ires is read from the static file</param>
         /// <returns>the new file's full path</returns>
         public string CreateNewResultFile(string folder, string staticFile, string newFile, List<ElementForces> forces, List<LoadCombination> loadCombinations, Dictionary<string, int> lcNameIresMap)
         {

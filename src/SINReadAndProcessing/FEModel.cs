@@ -11,6 +11,8 @@ namespace SINReadAndProcessing
     public class FEModel
     {
         private StreamWriter logFile;
+        /// <summary>Case name to beam end forces, as printed by PrintMemberForces.</summary>
+        private IDictionary<string, ElementForces> beamEndForces = new Dictionary<string, ElementForces>();
 
         /// <summary>5, then the length, time, mass and temperature factors of the UNITS card.</summary>
         public double[] UnitFactors { get; set; }
@@ -31,8 +33,6 @@ namespace SINReadAndProcessing
         public Dictionary<int, Dictionary<int, double[]>> RVREACT { get; } = new Dictionary<int, Dictionary<int, double[]>>();
         /// <summary>Node to mx my mz Ix Iy Iz (MASS).</summary>
         public Dictionary<int, double[]> Mass { get; } = new Dictionary<int, double[]>();
-        /// <summary>Case name to beam end forces, as printed by PrintMemberForces.</summary>
-        public IDictionary<string, ElementForces> BeamEndForces { get; private set; } = new Dictionary<string, ElementForces>();
 
         public FEModel(string fileName)
         {
@@ -169,13 +169,13 @@ namespace SINReadAndProcessing
         /// </summary>
         public void ExtractBeamEndForces()
         {
-            BeamEndForces = LCNameIRESMap.Where(pair => RVFORCES.ContainsKey(pair.Value))
+            beamEndForces = LCNameIRESMap.Where(pair => RVFORCES.ContainsKey(pair.Value))
                 .ToDictionary(pair => pair.Key, pair => new ElementForces(pair.Key, RVFORCES[pair.Value]));
         }
 
         public void SetBeamEndForces(IDictionary<string, ElementForces> beamForces)
         {
-            BeamEndForces = beamForces;
+            beamEndForces = beamForces;
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace SINReadAndProcessing
                 }
                 foreach (string name in cases)
                 {
-                    if (!BeamEndForces.TryGetValue(name, out ElementForces caseForces))
+                    if (!beamEndForces.TryGetValue(name, out ElementForces caseForces))
                     {
                         continue;
                     }
