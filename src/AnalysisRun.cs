@@ -31,11 +31,9 @@ namespace FramePostProcessing.EarthquakeRSA
             System.Diagnostics.Stopwatch stopWatch = new System.Diagnostics.Stopwatch();
             stopWatch.Start();
 
-            StreamWriter resultFile;
-            // The results file is opened before any input is validated, so an early return leaves
-            // it open, with every line written so far flushed; only the normal path at the end
-            // closes it.
-            resultFile = Tools.OpenFile(WorkspaceFolder, "EarthquakeRSA.lis");
+            // The results file is opened before any input is validated; the using declaration
+            // closes it on every return, the early ones included.
+            using StreamWriter resultFile = Tools.OpenFile(WorkspaceFolder, "EarthquakeRSA.lis");
 
             int option = 0;
             bool debug = true;

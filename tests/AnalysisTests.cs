@@ -80,6 +80,8 @@ namespace EarthquakeRSA.Tests
             File.AppendAllText(Path.Combine(folder, "M1.SIF"), "MASS 9 1 1 1 0 0 0\n");
             Assert.True(Sample.Run(folder, false) > 0);
             Assert.Contains(" *** Error in Mass matrix or Eigenvectors", Sample.Text(folder, "EarthquakeRSA.mlg"));
+            // The printout is closed on the early return too: nothing else holds it.
+            new FileStream(Path.Combine(folder, "EarthquakeRSA.lis"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
     }
 
