@@ -14,9 +14,9 @@ namespace FramePostProcessing.EarthquakeRSA
         {
             // The product version is read from the executable's file version data and written to
             // both the console and the log header.
-            var fvi2 = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
-            string version = fvi2.ProductVersion;
-            Console.WriteLine(fvi2.ProductName + " version: " + version);
+            var versionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
+            string version = versionInfo.ProductVersion;
+            Console.WriteLine(versionInfo.ProductName + " version: " + version);
             // The invariant culture gives culture-independent number parsing and formatting for
             // the input and result files, whatever the machine's regional settings.
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
@@ -34,11 +34,10 @@ namespace FramePostProcessing.EarthquakeRSA
                 Console.WriteLine("Input args length is " + args.Length);
                 for (int i = 0; i < args.Length; i++)
                 {
-                    string arg = args[i];
                     Console.Write("args index ");
                     Console.Write(i);
                     Console.Write(" is [");
-                    Console.Write(arg);
+                    Console.Write(args[i]);
                     Console.WriteLine("]");
                 }
 
@@ -66,7 +65,7 @@ namespace FramePostProcessing.EarthquakeRSA
                         // Combining a single path component returns it unchanged, so this first
                         // tries the argument exactly as given, which works for a full path or a
                         // path relative to the current directory.
-                        string temp = Path.Combine(new string[] { args[1] });
+                        string temp = Path.Combine(args[1]);
                         if (File.Exists(temp))
                         {
                             inputFileName = temp;
@@ -96,7 +95,7 @@ namespace FramePostProcessing.EarthquakeRSA
                     //short name and full path are both acceptable
                     if (args[2].Length > 0)
                     {
-                        string temp = Path.Combine(new string[] { args[2] });
+                        string temp = Path.Combine(args[2]);
                         if (File.Exists(temp))
                         {
                             eigenvFileName = temp;
@@ -113,7 +112,7 @@ namespace FramePostProcessing.EarthquakeRSA
                     //short name and full path are both acceptable
                     if (args[3].Length > 0)
                     {
-                        string temp = Path.Combine(new string[] { args[3] });
+                        string temp = Path.Combine(args[3]);
                         if (File.Exists(temp))
                         {
                             massFileName = temp;
@@ -130,7 +129,7 @@ namespace FramePostProcessing.EarthquakeRSA
                     //short name and full path are both acceptable
                     if (args.Length == 5 && args[4].Length > 0)
                     {
-                        string temp = Path.Combine(new string[] { args[4] });
+                        string temp = Path.Combine(args[4]);
                         if (File.Exists(temp))
                         {
                             staticFileName = temp;
