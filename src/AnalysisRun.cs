@@ -16,11 +16,11 @@ namespace FramePostProcessing.EarthquakeRSA
         /// </summary>
         /// <param name="WorkspaceFolder">Full path the workspace folder</param>
         /// <param name="EigenvFileName">Eigenvalue results file name</param>
-        /// <param name="StaticFileName">Static resutls file name</param>
+        /// <param name="StaticFileName">Static results file name</param>
         /// <param name="massfile">mass file name</param>
         /// <param name="InputFileName">input file name</param>
         /// <param name="logFile">log file handle</param>
-        /// <returns>o is OK</returns>
+        /// <returns>0 is OK</returns>
         public static int Driver(string WorkspaceFolder, string EigenvFileName, string StaticFileName, string massfile, string InputFileName, StreamWriter logFile)
         {
             // Two stopwatches run side by side: processMain times the whole run and is only read
@@ -99,9 +99,9 @@ namespace FramePostProcessing.EarthquakeRSA
                 return option;
             }
             stopWatch.Stop();
-            double elapsedTime2 = stopWatch.ElapsedMilliseconds / 1000.0;
-            Console.WriteLine("Open Eigenvalue SIF Model Execution Time: {0} s", elapsedTime2);
-            logFile.WriteLine("Open Eigenvalue SIF Model Execution Time: {0} s", elapsedTime2);
+            double elapsedTime = stopWatch.ElapsedMilliseconds / 1000.0;
+            Console.WriteLine("Open Eigenvalue SIF Model Execution Time: {0} s", elapsedTime);
+            logFile.WriteLine("Open Eigenvalue SIF Model Execution Time: {0} s", elapsedTime);
             #endregion open_eigen_model
 
             #region open_Static_model
@@ -137,9 +137,9 @@ namespace FramePostProcessing.EarthquakeRSA
                 logFile.WriteLine("\n---UnitFactor of Static FE =" + FemStatic.UnitFactors[0].ToString() + "  " + FemStatic.UnitFactors[1].ToString() + "  " + FemStatic.UnitFactors[2].ToString() + "  " + FemStatic.UnitFactors[3].ToString() + "  " + FemStatic.UnitFactors[4].ToString());
                 logFile.WriteLine("       funit, lunit, munit = " + FemStatic.GetForceUnitLabel() + ", " + FemStatic.GetLengthUnitLabel() + ", " + FemStatic.GetMassUnitLabel());
                 stopWatch.Stop();
-                elapsedTime2 = stopWatch.ElapsedMilliseconds / 1000.0;
-                Console.WriteLine("Open Static SIF Model Execution Time: {0} s", elapsedTime2);
-                logFile.WriteLine("Open Static SIF Model Execution Time: {0} s", elapsedTime2);
+                elapsedTime = stopWatch.ElapsedMilliseconds / 1000.0;
+                Console.WriteLine("Open Static SIF Model Execution Time: {0} s", elapsedTime);
+                logFile.WriteLine("Open Static SIF Model Execution Time: {0} s", elapsedTime);
                 #endregion open_Static_model
 
                 #region Modal_combination
@@ -158,9 +158,9 @@ namespace FramePostProcessing.EarthquakeRSA
                     Console.WriteLine("\nModal Combination " + inputOptions.ModalCombinationMethod + " done!");
                     logFile.WriteLine("- Modal Combination " + inputOptions.ModalCombinationMethod + " done!");
                     stopWatch.Stop();
-                    elapsedTime2 = stopWatch.ElapsedMilliseconds / 1000.0;
-                    Console.WriteLine("Modal Combination Execution Time: {0} s", elapsedTime2);
-                    logFile.WriteLine("Modal Combination Execution Time: {0} s", elapsedTime2);
+                    elapsedTime = stopWatch.ElapsedMilliseconds / 1000.0;
+                    Console.WriteLine("Modal Combination Execution Time: {0} s", elapsedTime);
+                    logFile.WriteLine("Modal Combination Execution Time: {0} s", elapsedTime);
                     #endregion read_modal_result_and_combine
 
                     #region Load_combination
@@ -210,14 +210,14 @@ namespace FramePostProcessing.EarthquakeRSA
                                 int ires = pair.Value;
                                 int cplx = -1;
                                 int calty = -1;
-                                double[] temp;
-                                if (FemStatic.RDRESREF.TryGetValue(ires, out temp))
+                                double[] resultReference;
+                                if (FemStatic.RDRESREF.TryGetValue(ires, out resultReference))
                                 {
                                     // Index 5 of an RDRESREF record is logged as CPLX and index 4
                                     // as CALTY. When the IRES number has no record, both are
                                     // logged as -1.
-                                    cplx = (int)temp[5];
-                                    calty = (int)temp[4];
+                                    cplx = (int)resultReference[5];
+                                    calty = (int)resultReference[4];
                                 }
                                 stri = String.Format("{0, 12} {1, 8} {2, 8} {3, 8}", resName, ires, cplx, calty);
                                 logFile.WriteLine(stri);
@@ -227,8 +227,7 @@ namespace FramePostProcessing.EarthquakeRSA
                         {
                             foreach (LoadCombination loadCombination in inputOptions.LoadCombinations)
                             {
-                                string tempLCName0 = loadCombination.Name;
-                                logFile.WriteLine("\nLoad combination starts ... " + tempLCName0);
+                                logFile.WriteLine("\nLoad combination starts ... " + loadCombination.Name);
                                 logFile.WriteLine("{0,12}  {1,10}", " LC Name:", "  Factor");
                                 foreach (KeyValuePair<string, double> pair in loadCombination.LoadcaseFactor)
                                 {
@@ -252,14 +251,14 @@ namespace FramePostProcessing.EarthquakeRSA
                             // not in the case names used for printing.
                             if (eqkCombineResults != null)
                             {
-                                ElementForces eqkCombineResults0 = new ElementForces(eqkResultCaseName, eqkCombineResults);
-                                eqkForcesLoadCombination.Add(eqkCombineResults0);
+                                ElementForces eqkCombineForceResults = new ElementForces(eqkResultCaseName, eqkCombineResults);
+                                eqkForcesLoadCombination.Add(eqkCombineForceResults);
                                 // If two combinations share a trimmed name, only the first is
                                 // stored in BeamForces. Both are still passed to the new result
                                 // file and both names go into eqkLoadcaseNames.
                                 if (!eqkAnalysis.BeamForces.ContainsKey(eqkResultCaseName))
                                 {
-                                    eqkAnalysis.BeamForces.Add(eqkResultCaseName, eqkCombineResults0);
+                                    eqkAnalysis.BeamForces.Add(eqkResultCaseName, eqkCombineForceResults);
                                 }
                                 eqkLoadcaseNames.Add(eqkResultCaseName);
                             }
@@ -274,9 +273,9 @@ namespace FramePostProcessing.EarthquakeRSA
                     femEigen.SetBeamEndForces(eqkAnalysis.BeamForces);
 
                     stopWatch.Stop();
-                    elapsedTime2 = stopWatch.ElapsedMilliseconds / 1000.0;
-                    Console.WriteLine("Load Combination Execution Time: {0} s", elapsedTime2);
-                    logFile.WriteLine("Load Combination Execution Time: {0} s", elapsedTime2);
+                    elapsedTime = stopWatch.ElapsedMilliseconds / 1000.0;
+                    Console.WriteLine("Load Combination Execution Time: {0} s", elapsedTime);
+                    logFile.WriteLine("Load Combination Execution Time: {0} s", elapsedTime);
                     /////////////////////////////////////////////////
                     ///////////// Load Combination ends ///////////// 
                     #endregion Load_combination
@@ -328,9 +327,9 @@ namespace FramePostProcessing.EarthquakeRSA
                         }
                     }
                     stopWatch.Stop();
-                    elapsedTime2 = stopWatch.ElapsedMilliseconds / 1000.0;
-                    Console.WriteLine("Create New SIF file Execution Time: {0} s", elapsedTime2);
-                    logFile.WriteLine("Create New SIF file Execution Time: {0} s", elapsedTime2);
+                    elapsedTime = stopWatch.ElapsedMilliseconds / 1000.0;
+                    Console.WriteLine("Create New SIF file Execution Time: {0} s", elapsedTime);
+                    logFile.WriteLine("Create New SIF file Execution Time: {0} s", elapsedTime);
                     #endregion create_new_results
                 }
                 #endregion Modal_combination
@@ -386,12 +385,12 @@ namespace FramePostProcessing.EarthquakeRSA
                             logFile.WriteLine("\n  ");
                         }
 
-                        List<string> statcLoadCasesList = new List<string>();
+                        List<string> staticLoadCasesList = new List<string>();
                         List<string> eqkLoadCasesList = new List<string>();
 
                         if (inputOptions.AllLoadcases)
                         {
-                            statcLoadCasesList = allStaticLoadCasesList;
+                            staticLoadCasesList = allStaticLoadCasesList;
                             eqkLoadCasesList = eqkLoadcaseNames;
                         }
                         else
@@ -403,7 +402,7 @@ namespace FramePostProcessing.EarthquakeRSA
                             {
                                 if (allStaticLoadCasesList.Contains(item))
                                 {
-                                    statcLoadCasesList.Add(item);
+                                    staticLoadCasesList.Add(item);
                                 }
                                 else if (eqkLoadcaseNames.Contains(item))
                                 {
@@ -419,7 +418,7 @@ namespace FramePostProcessing.EarthquakeRSA
                                 logFile.Write("   " + item);
                             }
                             logFile.Write("\n- StaticLoadcasesToPrint: ");
-                            foreach (var item in statcLoadCasesList)
+                            foreach (var item in staticLoadCasesList)
                             {
                                 logFile.Write("   " + item);
                             }
@@ -429,7 +428,7 @@ namespace FramePostProcessing.EarthquakeRSA
                         // stored them, and static cases from FemStatic. When modal combination did
                         // not run, eqkLoadcaseNames is empty and no earthquake cases are printed.
                         femEigen.PrintMemberForces(selectedConceptsList, eqkLoadCasesList, false, resultFile);
-                        FemStatic.PrintMemberForces(selectedConceptsList, statcLoadCasesList, false, resultFile);
+                        FemStatic.PrintMemberForces(selectedConceptsList, staticLoadCasesList, false, resultFile);
                         logFile.Write("\n- PrintMemberForce Done. ");
                     }
                 }
@@ -458,9 +457,9 @@ namespace FramePostProcessing.EarthquakeRSA
                 logFile.WriteLine("- Mass matrix processing done. ");
 
                 stopWatch.Stop();
-                elapsedTime2 = stopWatch.ElapsedMilliseconds / 1000.0;
-                Console.WriteLine("Mass matrix processing Execution Time: {0} s", elapsedTime2);
-                logFile.WriteLine("Mass matrix processing Execution Time: {0} s", elapsedTime2);
+                elapsedTime = stopWatch.ElapsedMilliseconds / 1000.0;
+                Console.WriteLine("Mass matrix processing Execution Time: {0} s", elapsedTime);
+                logFile.WriteLine("Mass matrix processing Execution Time: {0} s", elapsedTime);
 
                 if (failed > 0)
                 {
@@ -484,9 +483,9 @@ namespace FramePostProcessing.EarthquakeRSA
                 Console.WriteLine("\nCalculate Base Loads " + inputOptions.ModalCombinationMethod + " - done");
                 logFile.WriteLine("- Calculate Base Loads " + inputOptions.ModalCombinationMethod + " - done");
                 stopWatch.Stop();
-                elapsedTime2 = stopWatch.ElapsedMilliseconds / 1000.0;
-                Console.WriteLine("Calculate Base Loads Execution Time: {0} s", elapsedTime2);
-                logFile.WriteLine("Calculate Base Loads Execution Time: {0} s", elapsedTime2);
+                elapsedTime = stopWatch.ElapsedMilliseconds / 1000.0;
+                Console.WriteLine("Calculate Base Loads Execution Time: {0} s", elapsedTime);
+                logFile.WriteLine("Calculate Base Loads Execution Time: {0} s", elapsedTime);
 
                 if (failed > 0)
                 {
@@ -554,9 +553,9 @@ namespace FramePostProcessing.EarthquakeRSA
             #endregion other_options (not available ?)
 
             processMain.Stop();
-            double elapsedTime1 = processMain.ElapsedMilliseconds / 1000.0;
-            Console.WriteLine("Total Execution Time: {0} s", elapsedTime1);
-            logFile.WriteLine("Total Execution Time: {0} s", elapsedTime1);
+            double totalElapsedTime = processMain.ElapsedMilliseconds / 1000.0;
+            Console.WriteLine("Total Execution Time: {0} s", totalElapsedTime);
+            logFile.WriteLine("Total Execution Time: {0} s", totalElapsedTime);
             logFile.WriteLine("-----------------------------------------------------------");
             logFile.WriteLine("End of Logfile");
             // The log file is closed here, so the caller must not write to it again after Driver
